@@ -295,6 +295,9 @@ public class FacebookControl
 				// room for at most 70 invitable ones, and 100 playing friends skip the invitable
 				// request entirely.
 				maxRecords -= _playingFriends.Count;
+				// Stored here too, so a filled cap still delivers the playing friends below.
+				playingFriendsArray = _playingFriends.ToArray();
+				inviteFriendsArray = _inviteFriends.ToArray();
 				
 				if (maxRecords > 0)
 				{
@@ -345,7 +348,8 @@ public class FacebookControl
 			}
 		}
     	// Reached when the response has no usable "data" list or the cap is already filled.
-    	// Subscribers then get whatever the cache holds, which may be null.
+    	// Subscribers then get whatever the cache holds: the playing friends for a filled cap,
+    	// possibly null without a "data" list.
     	if (FriendsReceived != null)
 		{
 			FriendsReceived(playingFriendsArray, inviteFriendsArray);

@@ -138,9 +138,9 @@ public class MoneyManagerAmazon : IMoneyManager
                 purchasedProducts.Add(product);
             }
 
-            // If any purchase comes in that wasn't successful, it's a restore, don't log
-            var logPurchase = purchaseResponse.requestStatus != AmazonPurchaseResponse.RequestStatus.ALREADY_PURCHASED;
-            PurchaseSucceeded(product, logPurchase);
+            // An ALREADY_PURCHASED answer is a restore; the flag tells a restore, as the other stores pass it
+            var wasRestore = purchaseResponse.requestStatus == AmazonPurchaseResponse.RequestStatus.ALREADY_PURCHASED;
+            PurchaseSucceeded(product, wasRestore);
 
             // Acknowledge the purchase to Amazon right away if we have it,
             // or look in the saved purchase updates

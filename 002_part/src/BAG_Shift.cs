@@ -1,0 +1,92 @@
+using UnityEngine;
+
+[System.Serializable]
+public class BAG_ShiftPack
+{
+	// The gameplay level that plays this pack.
+	public int levelIndex;
+}
+
+/// <summary>
+/// A shift of the gameplay level: it spawns its bags one after another, runs their checks from the
+/// launch button and fails once a checked bag is not full enough.
+/// </summary>
+public class BAG_Shift : MonoBehaviour
+{
+	public bool showBaggingTutorial;
+	public GameObject backgroundGO;
+	public GameObject bagPrefab;
+	public UIButton launchButton;
+	public int bagCount = 3;
+	public float bagCheckDuration = 2.0f;
+	[HideInInspector]
+	public Bag bag;
+	[HideInInspector]
+	public GameState gameplayState = GameState.Intro;
+
+	int bagsSpawned;
+	bool shiftFailed;
+
+	void Awake()
+	{
+		Managers.Game.currentShift = this;
+	}
+
+	void Start()
+	{
+		launchButton.SetInputDelegate(LaunchButtonDelegate);
+		NewBag();
+	}
+
+	void OnEnable()
+	{
+		EventManager.AddListener(OnBagCheckStarted, EventKind.EventBagCheckStarted);
+		EventManager.AddListener(OnBagCheckFinished, EventKind.EventBagCheckFinished);
+	}
+
+	void OnDisable()
+	{
+		EventManager.RemoveListener(OnBagCheckStarted, EventKind.EventBagCheckStarted);
+		EventManager.RemoveListener(OnBagCheckFinished, EventKind.EventBagCheckFinished);
+	}
+
+	public void NewBag()
+	{
+		bag = ((GameObject)Instantiate(bagPrefab)).GetComponent<Bag>();
+		bagsSpawned++;
+	}
+
+	public bool ShouldSpawnNewBag()
+	{
+		return bagsSpawned < bagCount;
+	}
+
+	public bool ReachedShiftEnd()
+	{
+		return bagsSpawned >= bagCount;
+	}
+
+	public bool IsShiftFailed()
+	{
+		return shiftFailed;
+	}
+
+	void OnBagCheckStarted(EventBase evt)
+	{
+		gameplayState = GameState.GAMEPLAY;
+	}
+
+	void OnBagCheckFinished(EventBase evt)
+	{
+		BagData bagData = (BagData)evt.userInfo;
+		if (bagData.fullnessPercent < bagData.minimumFullnessPercent)
+			shiftFailed = true;
+	}
+
+	// The check runs as the shift's coroutine, since the bag destroys itself before it ends.
+	void LaunchButtonDelegate(ref POINTER_INFO ptr)
+	{
+		if (ptr.evt == POINTER_INFO.INPUT_EVENT.TAP && bag != null && !bag.beingBagged)
+			StartCoroutine(bag.DoBagCheck(bagCheckDuration));
+	}
+}
