@@ -28,12 +28,16 @@ public class AudioManager : MonoBehaviour
 	public void PauseSound(int id)
 	{
 		if (playing.ContainsKey(id) && !paused.Contains(id))
+		{
 			paused.Add(id);
+			Debug.Log("AUDIO: paused " + playing[id].name);
+		}
 	}
 
 	public void ResumeSound(int id)
 	{
-		paused.Remove(id);
+		if (paused.Remove(id))
+			Debug.Log("AUDIO: resumed " + playing[id].name);
 	}
 
 	public void SetMusicVolume(float volume)

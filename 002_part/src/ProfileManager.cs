@@ -8,6 +8,7 @@ public class ProfileManager : MonoBehaviour
 	public void Analytics_RecordBoot()
 	{
 		PlayerPrefs.SetInt("Analytics_BootCount", Analytics_BootCount() + 1);
+		Debug.Log("PROFILE: boot " + Analytics_BootCount());
 	}
 
 	public int Analytics_BootCount()

@@ -20,8 +20,16 @@ public class UIPanel : MonoBehaviour
 
 	public void BringIn() { BringInImmediate(); }
 	public void Dismiss() { DismissImmediate(); }
-	public void BringInImmediate() { isShowing = true; }
-	public void DismissImmediate() { isShowing = false; }
+	public void BringInImmediate() { Show(true); }
+	public void DismissImmediate() { Show(false); }
+
+	// The stand-in's screen is the log: a panel that comes or goes is printed.
+	void Show(bool showing)
+	{
+		if (isShowing != showing)
+			Debug.Log("UI: " + name + (showing ? " in" : " out"));
+		isShowing = showing;
+	}
 }
 
 public class UIPanelManager : MonoBehaviour
@@ -55,7 +63,12 @@ public class SpriteRoot : MonoBehaviour
 	}
 
 	public void SetColor(Color c) { color = c; }
-	public void Hide(bool tf) { renderer.enabled = !tf; }
+	public void Hide(bool tf)
+	{
+		if (renderer.enabled == tf)
+			Debug.Log("UI: " + name + (tf ? " hidden" : " shown"));
+		renderer.enabled = !tf;
+	}
 	public bool IsHidden() { return !renderer.enabled; }
 }
 
