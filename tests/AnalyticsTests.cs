@@ -50,8 +50,10 @@ public class AnalyticsTests
 
 		AmazonIAP.AcceptPayments();
 		MoneyManager.Purchase(IAPProduct.Rampage);
+		MoneyManager.Purchase(IAPProduct.CurrencyTier3);
 		Play.Events("wait 0.1");
 		Assert.Contains("PurchaseSuccess:Rampage", GA.sent);
 		Assert.Contains("Business Purchase:Rampage 99 USD", GA.sent);
+		Assert.Contains("Business Purchase:CurrencyTier3 499 USD", GA.sent);
 	}
 }

@@ -12,23 +12,23 @@ public static class MoneyManager
 	static IMoneyManager store;
 
 	// USD prices
-	static readonly Dictionary<IAPProduct, float> prices = new Dictionary<IAPProduct, float>()
+	static readonly Dictionary<IAPProduct, decimal> prices = new Dictionary<IAPProduct, decimal>()
 	{
-		{IAPProduct.GameUnlock,         2.99f},
-		{IAPProduct.AdFree,             1.99f},
-		{IAPProduct.Rampage,            0.99f},
-		{IAPProduct.Puzzle,             0.99f},
-		{IAPProduct.Frankenfizzy,       0.99f},
-		{IAPProduct.UltimateBagger,     0.99f},
-		{IAPProduct.EndlessRampage,     0.99f},
-		{IAPProduct.PowerSurge,         0.99f},
-		{IAPProduct.BalancedBreakfast,  0.99f},
-		{IAPProduct.FoodFight,          0.99f},
-		{IAPProduct.CurrencyDoubler,    1.99f},
-		{IAPProduct.CurrencyTier1,      0.99f},
-		{IAPProduct.CurrencyTier2,      1.99f},
-		{IAPProduct.CurrencyTier3,      4.99f},
-		{IAPProduct.CurrencyTier4,      9.99f},
+		{IAPProduct.GameUnlock,         2.99m},
+		{IAPProduct.AdFree,             1.99m},
+		{IAPProduct.Rampage,            0.99m},
+		{IAPProduct.Puzzle,             0.99m},
+		{IAPProduct.Frankenfizzy,       0.99m},
+		{IAPProduct.UltimateBagger,     0.99m},
+		{IAPProduct.EndlessRampage,     0.99m},
+		{IAPProduct.PowerSurge,         0.99m},
+		{IAPProduct.BalancedBreakfast,  0.99m},
+		{IAPProduct.FoodFight,          0.99m},
+		{IAPProduct.CurrencyDoubler,    1.99m},
+		{IAPProduct.CurrencyTier1,      0.99m},
+		{IAPProduct.CurrencyTier2,      1.99m},
+		{IAPProduct.CurrencyTier3,      4.99m},
+		{IAPProduct.CurrencyTier4,      9.99m},
 	};
 
 	public static void Init()
@@ -52,9 +52,9 @@ public static class MoneyManager
 		store.Purchase(product);
 	}
 
-	public static float GetPrice(IAPProduct product)
+	public static decimal GetPrice(IAPProduct product)
 	{
-		float price;
+		decimal price;
 		prices.TryGetValue(product, out price);
 		return price;
 	}
