@@ -76,6 +76,20 @@ public class FacebookTests
 		Assert.False(FacebookControl.IsLoggedIn());
 	}
 
+	[Fact]
+	public void RetryOnTheScorePostPopupPostsTheScore()
+	{
+		LoggedIn(0, 0);
+		Graph.FailNext("java.net.UnknownHostException: graph.facebook.com");
+		bool posted = false;
+		FacebookControl.PostScore(1600, ok => posted = ok);
+		Play.Events("wait 0.1");
+		Assert.False(Graph.me.scores.ContainsKey(Graph.appId));
+		Play.Events("tap Retry\nwait 0.1");
+		Assert.Equal(1600, Graph.me.scores[Graph.appId]);
+		Assert.True(posted);
+	}
+
 	[Theory]
 	[InlineData(190, -1, null, 1, "reauthorize public_profile,user_friends")]
 	[InlineData(4, -1, null, 2, null)]

@@ -501,7 +501,7 @@ public class FacebookControl
 					PopupCatalog.Popup_Facebook_CantConnect_Retry(delegate(Popup pPopup) 
 					{ 
 						showRetryPostScorePopup = true;
-						PostScore(score, requestCallback); 
+						RequestPostScore(score, requestCallback); 
 					});
 				}
 				return;
