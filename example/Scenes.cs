@@ -7,14 +7,19 @@ using UnityEngine;
 public static class Scenes
 {
 	public const int BootLevel = 0;
+	public const int FrontendLevel = 1;
 	public const int GameplayLevel = 3;
 	public const string CalmevanLogosPath = "Frontend/CalmevanLogos";
 
-	/// <summary>Empties the engine, registers the levels and loads the boot level (boot and frontend).</summary>
+	/// <summary>
+	/// Empties the engine, registers the levels and loads the boot level (boot and frontend); the
+	/// frontend alone is loaded again when a shift ends.
+	/// </summary>
 	public static void Boot(string prefsFile)
 	{
 		Host.Reset(prefsFile);
 		Host.RegisterLevel(BootLevel, BuildBoot);
+		Host.RegisterLevel(FrontendLevel, BuildFrontend);
 		Host.RegisterLevel(GameplayLevel, BuildGameplay);
 		Host.RegisterResource(CalmevanLogosPath, CalmevanLogosPrefab());
 		Application.LoadLevel(BootLevel);
@@ -35,15 +40,16 @@ public static class Scenes
 
 	static void BuildBoot()
 	{
-		new GameObject("Main Camera").AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
 		new GameObject("Managers").AddComponent<Managers>();
 		Managers.EZGUI.defaultFontMaterial = new Material { name = "DefaultFont" };
 		Managers.Game.frenzyPack.levelIndex = GameplayLevel;
+		Managers.Game.frontendLevelIndex = FrontendLevel;
 		BuildFrontend();
 	}
 
 	static void BuildFrontend()
 	{
+		new GameObject("Main Camera").AddComponent<Camera>().transform.position = new Vector3(0, 0, -10);
 		GameObject root = new GameObject("Frontend");
 		root.SetActive(false);
 		Add<UIPanel>(root, "Bottom_Left_Slot1");

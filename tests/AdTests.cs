@@ -80,17 +80,55 @@ public class AdTests
 		Assert.Contains("TryShowAd:OnLevelComplete:TooFewInitialLevels = 5", GA.sent);
 		Assert.Contains("TryShowAd:OnLevelComplete:TooFewLevels = 2", GA.sent);
 
-		// Four ads shown: the ad-free offer replaces this ad and the game waits.
+		// Four ads shown: the ad-free offer replaces this ad and the count restarts.
 		Ads.OnLeavingGameLevel(next);
 		Play.Events("wait 0.1");
 		Assert.Contains("TryShowAd:OnLevelComplete:UpsellInstead", GA.sent);
-		Assert.NotNull(GameObject.Find("Popup_AdFree"));
-		Assert.Equal(7, continued);
+		Assert.Equal(0, Shown("OnLevelComplete"));
 
 		Ads.OnLeavingGameLevel(next);
 		Play.Events("wait 0.1");
 		Assert.Equal(1, Shown("OnLevelComplete"));
-		Assert.Equal(8, continued);
+		Assert.Equal(9, continued);
+	}
+
+	// Three shifts of a Chartboost Lite build, each failed by a nearly empty bag; the lifetime count
+	// is past the tuning's five, so the third end in this session reaches the ad.
+	static void ThirdShiftEnds(int adsShown)
+	{
+		Play.Start("Blitz", "Chartboost", "Lite");
+		PlayerPrefs.SetInt("Progress_Levels_Ended", 10);
+		PlayerPrefs.SetInt("Chartboost_AdsShown", adsShown);
+		Play.Events("noad OnStartUpCrossPromo\nwait 2");
+		for (int i = 0; i < 3; i++)
+		{
+			Assert.Equal(GameState.MAIN_MENU, Managers.Game.state);
+			Play.Events("tap Play\ntap Challenge\nwait 0.1\nplace Soup 0 0\ntap Launch\nwait 3");
+		}
+	}
+
+	[Fact]
+	public void TheShiftsEndShowsTheLevelEndAdAndTheMenuComesBack()
+	{
+		ThirdShiftEnds(0);
+		Assert.Equal(1, Shown("OnLevelComplete"));
+		Assert.True(Managers.Audio.muted);
+		Play.Events("adclose\nwait 0.1");
+		Assert.False(Managers.Audio.muted);
+		Assert.Equal(GameState.MAIN_MENU, Managers.Game.state);
+		Assert.True(Play.Menu.playButtonPanel.isShowing);
+	}
+
+	[Fact]
+	public void TheUpsellInPlaceOfTheAdLetsTheMenuComeBack()
+	{
+		ThirdShiftEnds(4);
+		Assert.Contains("TryShowAd:OnLevelComplete:UpsellInstead", GA.sent);
+		Assert.Equal(0, Shown("OnLevelComplete"));
+		Assert.Equal(GameState.MAIN_MENU, Managers.Game.state);
+		Assert.NotNull(GameObject.Find("Popup_AdFree"));
+		Play.Events("tap Close\ntap Play\ntap Challenge\nwait 0.1");
+		Assert.Equal(GameState.GAMEPLAY, Managers.Game.state);
 	}
 
 	[Fact]

@@ -42,12 +42,14 @@ public class BAG_Shift : MonoBehaviour
 	{
 		EventManager.AddListener(OnBagCheckStarted, EventKind.EventBagCheckStarted);
 		EventManager.AddListener(OnBagCheckFinished, EventKind.EventBagCheckFinished);
+		EventManager.AddListener(OnBagFinished, EventKind.EventBagFinished);
 	}
 
 	void OnDisable()
 	{
 		EventManager.RemoveListener(OnBagCheckStarted, EventKind.EventBagCheckStarted);
 		EventManager.RemoveListener(OnBagCheckFinished, EventKind.EventBagCheckFinished);
+		EventManager.RemoveListener(OnBagFinished, EventKind.EventBagFinished);
 	}
 
 	public void NewBag()
@@ -81,6 +83,17 @@ public class BAG_Shift : MonoBehaviour
 		BagData bagData = (BagData)evt.userInfo;
 		if (bagData.fullnessPercent < bagData.minimumFullnessPercent)
 			shiftFailed = true;
+	}
+
+	// The shift ends once its last bag has flown off or a checked bag failed it; the game leaves
+	// through the level-end ad, back to the frontend.
+	void OnBagFinished(EventBase evt)
+	{
+		if (bag == null || shiftFailed)
+			Managers.instance.GetComponent<ChartBoostControl>().OnLeavingGameLevel(delegate
+			{
+				Application.LoadLevel(Managers.Game.frontendLevelIndex);
+			});
 	}
 
 	// The check runs as the shift's coroutine, since the bag destroys itself before it ends.

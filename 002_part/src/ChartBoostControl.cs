@@ -147,7 +147,7 @@ public class ChartBoostControl : MonoBehaviour
                 Debug.Log("Showing ad after " + currentSessionLevelEndCount);
 
                 // Once adShowCount reaches the upsell interval, the ad-free popup replaces one ad
-                // and the count restarts; the callback is left for a later ad event to run.
+                // and the count restarts; the game goes on behind the popup.
                 if (adShowCount >= showUpsellInterval)
                 {
                     // Show ad-free/upsell instead of ad.
@@ -156,6 +156,7 @@ public class ChartBoostControl : MonoBehaviour
 
                     // reset ad showing
                     adShowCount = 0;
+                    ContinueWithGame();
                 }
                 else
                 {

@@ -20,6 +20,8 @@ public class GameManager : MonoBehaviour
 	public BAG_Shift currentShift;
 	public BAG_ShiftPack currentShiftPack;
 	public BAG_ShiftPack frenzyPack;
+	// The frontend's level, loaded again when a shift ends.
+	public int frontendLevelIndex;
 	public bool inputActive;
 
 	public void SetState(GameState nextState)
@@ -39,5 +41,11 @@ public class GameManager : MonoBehaviour
 
 		if (nextState == GameState.GAMEPLAY)
 			Application.LoadLevel(currentShiftPack.levelIndex);
+	}
+
+	void OnLevelWasLoaded(int level)
+	{
+		if (level == frontendLevelIndex && state == GameState.GAMEPLAY)
+			SetState(GameState.MAIN_MENU);
 	}
 }

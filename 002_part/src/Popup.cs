@@ -18,6 +18,7 @@ public class Popup : MonoBehaviour
 			current.Close();
 
 		GameObject go = new GameObject(popupName);
+		DontDestroyOnLoad(go);
 		Popup popup = go.AddComponent<Popup>();
 		popup.panel = go.AddComponent<UIPanel>();
 		popup.text = new GameObject("Text").AddComponent<SpriteText>();
