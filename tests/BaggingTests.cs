@@ -115,6 +115,20 @@ public class BaggingTests
 	}
 
 	[Fact]
+	public void TheLastBagFlyingOffEndsTheShiftBackInTheMenu()
+	{
+		List<EventKind> fired = GameplayLevel();
+		Play.Events("place Watermelon 0 0\nplace Bread 2 0\nplace Milk 0 2\ntap Launch\nwait 4");
+		Play.Events("place Steak 0 0\nplace Fish 2 0\nplace Pizza 0 1\nplace Soda 0 2\ntap Launch\nwait 4");
+		Assert.Equal(GameState.GAMEPLAY, Managers.Game.state);
+		Play.Events("wait 0.5");
+		Assert.Equal(6, fired.Count);
+		Assert.True(Play.Logged("AUDIO: playing sfx_level_complete"));
+		Assert.Equal(GameState.MAIN_MENU, Managers.Game.state);
+		Assert.True(Play.Menu.playButtonPanel.isShowing);
+	}
+
+	[Fact]
 	public void ABagUnderItsMinimumFailsTheShiftWithoutPayout()
 	{
 		List<EventKind> fired = GameplayLevel();
