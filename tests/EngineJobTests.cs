@@ -14,16 +14,20 @@ public class EngineJobTests
 		go.transform.position = new Vector3(10, 0, 0);
 		go.transform.localScale = new Vector3(2, 3, 1);
 
-		// 90: center (1,2) turns to (-2,1), scaled (-4,3); size (4,2) scaled by the axes it came from.
+		// 90: center (1,2) scaled (2,6) turns to (-6,2); size (4,2) scaled by the axes it came from.
 		go.transform.rotation = Quaternion.Euler(0, 0, 90);
 		Bounds b = box.GetBounds();
-		Assert.Equal(new Vector3(6, 3, 0), b.center);
+		Assert.Equal(new Vector3(4, 2, 0), b.center);
 		Assert.Equal(new Vector3(12, 4, 1), b.size);
 
-		// 180 flips only y: center (1,-2) scaled (2,-6).
+		// 270 turns it to (6,-2).
+		go.transform.rotation = Quaternion.Euler(0, 0, 270);
+		Assert.Equal(new Vector3(16, -2, 0), box.GetBounds().center);
+
+		// 180 flips both: (-2,-6).
 		go.transform.rotation = Quaternion.Euler(0, 0, 180);
 		b = box.GetBounds();
-		Assert.Equal(new Vector3(12, -6, 0), b.center);
+		Assert.Equal(new Vector3(8, -6, 0), b.center);
 		Assert.Equal(new Vector3(4, 12, 1), b.size);
 
 		Host.DrawGizmos(go);

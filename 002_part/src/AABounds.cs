@@ -31,11 +31,13 @@ public class AABounds : MonoBehaviour
 		// if z-rotation flip back to the default box orientation
 		if (rotZ == 90 || rotZ == 270) {
 			// After a quarter turn, local y lies along world x. At 90, center (1,2,0) becomes
-			// (-2,1,0).
+			// (-2,1,0), and at 270 (2,-1,0).
 			c.x = center.y;
 			c.y = center.x;
 			if (rotZ == 90)
 				c.x *= -1;
+			else
+				c.y *= -1;
 			
 			s.x = size.y;
 			s.y = size.x;
@@ -45,19 +47,22 @@ public class AABounds : MonoBehaviour
 			s.y *= scaleSize.x;
 		}
 		
-		// flip Y center when rotated by 180 degrees
+		// flip X and Y center when rotated by 180 degrees
 		if (rotZ == 0 || rotZ == 180) {
-			if (rotZ == 180)
+			if (rotZ == 180) {
+				c.x *= -1;
 				c.y *= -1;
+			}
 			
 			// adjust for scale
 			s.x *= scaleSize.x;
 			s.y *= scaleSize.y;
 		}
 		
-		// adjust components for scale
-		c.x *= scaleSize.x;
-		c.y *= scaleSize.y;
+		// adjust components for scale; after a quarter turn x and y keep the scale of the local axis they came from
+		bool quarterTurn = rotZ == 90 || rotZ == 270;
+		c.x *= quarterTurn ? scaleSize.y : scaleSize.x;
+		c.y *= quarterTurn ? scaleSize.x : scaleSize.y;
 		c.z *= scaleSize.z;
 		s.z *= scaleSize.z;
 		
