@@ -31,11 +31,13 @@ public class Friend
 		{
 			WWW www = new WWW(imagePath);
 			yield return www;
-			if (www.texture != null)
+			// Each read of www.texture makes a new texture, so it is read once.
+			Texture2D texture = www.texture;
+			if (texture != null)
 			{
 				// Frees the old picture only after a download succeeds, so a failed load keeps it.
 				ClearPicture();
-				picture = www.texture;
+				picture = texture;
 			}
 		}
 
@@ -52,7 +54,8 @@ public class Friend
 	{
 		if (picture != null)
 		{
-			Resources.UnloadAsset(picture);
+			// A downloaded texture is no asset, so it is destroyed rather than unloaded.
+			UnityEngine.Object.Destroy(picture);
 			picture = null;
 		}
 	}

@@ -99,8 +99,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-
-		public static void UnloadAsset(Object assetToUnload) { assetToUnload.destroyed = true; }
 	}
 
 	// Kept in the file that the host names, written on every change.
