@@ -39,15 +39,25 @@ public class FacebookTests
 		Assert.Equal(new[] { "Friend 0", "Friend 1" }, System.Array.ConvertAll(playing, f => f.name));
 		Assert.Equal(3, invitable.Length);
 		Assert.Single(Graph.requests.FindAll(r => r == "GET me/friends"));
+		FacebookControl.GetFriends(true, null);
+		Play.Events("wait 0.1");
+		Graph.FailNext(100, -1);
+		FacebookControl.GetFriends(true, (p, i) => answers++);
+		Play.Events("wait 0.1");
+		FacebookControl.GetFriends(true, (p, i) => answers++);
+		Play.Events("wait 0.1");
+		Assert.Equal(4, answers);
+		Assert.Equal(4, Graph.requests.FindAll(r => r == "GET me/friends").Count);
 
 		bool posted = false;
 		FacebookControl.PostScore(50, ok => posted = ok);
 		Play.Events("wait 0.1");
 		Assert.True(posted);
 		Assert.Equal(new[] { "reauthorize publish_actions", "POST me/scores" }, Graph.requests.GetRange(Graph.requests.Count - 2, 2));
-		FacebookControl.PostScore(40, ok => posted = false);
+		FacebookControl.PostScore(40, ok => posted = ok);
 		Play.Events("wait 0.1");
-		Assert.True(posted);
+		Assert.False(posted);
+		Assert.Single(Graph.requests.FindAll(r => r == "POST me/scores"));
 
 		int score = 0;
 		FacebookControl.GetScore("me", (id, s) => score = s);
@@ -146,6 +156,9 @@ public class FacebookTests
 		friend.GetPicture();
 		Play.Events("wait 0.1");
 		Assert.Same(first, told);
+		friend.ClearPicture();
+		Play.Events("wait 0.1");
+		Assert.True(first == null);
 
 		Friend missing = new Friend { imagePath = "file://" + file };
 		missing.PictureUpdated += t => told = t;

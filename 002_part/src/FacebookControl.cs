@@ -137,13 +137,13 @@ public class FacebookControl
 		if (requestCallback != null) FriendsReceived += requestCallback;
 		// A second caller only subscribes and returns: the request already in flight will deliver
 		// to every subscriber. Only the first subscriber starts a request.
-		if (FriendsReceived.GetInvocationList().Length > 1) return;
+		if (FriendsReceived != null && FriendsReceived.GetInvocationList().Length > 1) return;
 		
 		if (playingFriendsArray == null || inviteFriendsArray == null || forceUpdate)
 		{
 			RequestFriends();
 		}
-		else
+		else if (FriendsReceived != null)
 		{
 			FriendsReceived(playingFriendsArray, inviteFriendsArray);
 			FriendsReceived = null;
@@ -179,6 +179,11 @@ public class FacebookControl
 				// is not posted again.
 				me.score = score;
 				RequestPostScore(score, requestCallback);
+			}
+			else if (requestCallback != null)
+			{
+				// A score that is not higher is not posted, and the caller is told so.
+				requestCallback(false);
 			}
 		});
 	}
@@ -262,6 +267,13 @@ public class FacebookControl
 	{
 		if (DidErrorOccur(pError, pResult))
 		{
+			// The waiting callers get what the cache holds and are cleared, so a later GetFriends
+			// starts a new request; a retry refills the cache.
+			if (FriendsReceived != null)
+			{
+				FriendsReceived(playingFriendsArray, inviteFriendsArray);
+				FriendsReceived = null;
+			}
 			HandleError(pError, pResult, delegate()
 			{
 				RequestFriends();
