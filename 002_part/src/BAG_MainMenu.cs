@@ -282,6 +282,7 @@ public class BAG_MainMenu : MonoBehaviour
 			if(merchPanel.gameObject.activeSelf)
 			{
 				merchPanel.Dismiss();
+				merchPanel2.Dismiss();
 			}
 			// hide the "update from lite" button in the options screen
 			if (BuildSettings.BuildVariant == HVBuildVariant.Lite || BuildSettings.BuildVariant == HVBuildVariant.AdUnlock)
