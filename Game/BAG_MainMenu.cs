@@ -48,16 +48,16 @@ public class BAG_MainMenu : MonoBehaviour
 		// null.
 		if(BuildSettings.BuildTarget == HVBuildTarget.Calmevan)
 		{
-			GameObject calmevanLogosTemp = Resources.Load(calmevanLogosPath) as GameObject;
-			if(calmevanLogosTemp != null)
+			GameObject calmevanLogosPrefab = Resources.Load(calmevanLogosPath) as GameObject;
+			if(calmevanLogosPrefab != null)
 			{
-				calmevanLogos = (GameObject)Instantiate(calmevanLogosTemp);
+				calmevanLogos = (GameObject)Instantiate(calmevanLogosPrefab);
 				// Parenting to the menu makes the logos move with it, and lets
 				// PositionUIForScreenWidth place them in this object's local space.
 				calmevanLogos.transform.parent = transform;
 				
 				//Set custom input delegate for The Apps button
-				UIButton3D theAppsButton = (UIButton3D)calmevanLogos.GetComponentInChildren<UIButton3D>();
+				UIButton3D theAppsButton = calmevanLogos.GetComponentInChildren<UIButton3D>();
 				if(theAppsButton != null)
 				{
 					theAppsButton.SetInputDelegate(TheAppsButtonDelegate);
@@ -354,7 +354,7 @@ public class BAG_MainMenu : MonoBehaviour
 			{
 				// Each logo sprite is made transparent first so the fade always starts at alpha 0.
 				calmevanSprites[i].SetColor(new Color(1,1,1,0));
-				FadeSpriteAlpha.Do(calmevanSprites[i], EZAnimation.ANIM_MODE.To, new Color(1,1,1,1), EZAnimation.linear, .6f, .2f, null, null);
+				FadeSpriteAlpha.Do(calmevanSprites[i], EZAnimation.ANIM_MODE.To, Color.white, EZAnimation.linear, .6f, .2f, null, null);
 			}
 		}
 	}
@@ -456,8 +456,8 @@ public class BAG_MainMenu : MonoBehaviour
 		//position language controls into the mask area in the top right corner if they're active
 		if(languageButtonGO.activeInHierarchy)
 		{
-			Vector3 temp = Camera.main.ViewportToWorldPoint(Vector3.one);
-			languageButtonGO.transform.position = new Vector3(temp.x, languageButtonGO.transform.position.y, languageButtonGO.transform.position.z);
+			Vector3 topRightScreen = Camera.main.ViewportToWorldPoint(Vector3.one);
+			languageButtonGO.transform.position = new Vector3(topRightScreen.x, languageButtonGO.transform.position.y, languageButtonGO.transform.position.z);
 		}
 		
 		Vector3 merchPos = merchPanel.transform.localPosition;
