@@ -227,7 +227,7 @@ public class Bag : MonoBehaviour
 
 			// Music is ducked for the bagging sound and restored after the physics wait.
 			Managers.Audio.SetMusicVolume(0.2f);
-			baggingSoundInstance = Managers.Audio.PlaySound((AudioClip)ResourceManager.gameplayBundle.RetrieveAsset(("sfx_baggingMode")));
+			baggingSoundInstance = Managers.Audio.PlaySound((AudioClip)ResourceManager.gameplayBundle.RetrieveAsset("sfx_baggingMode"));
 		
 			// Groupings are evaluated before physics moves anything, on the grid as the player
 			// left it.
@@ -241,7 +241,7 @@ public class Bag : MonoBehaviour
 
 			// Exact float comparison: only a full bag scoring exactly 100 counts for the full-bags
 			// achievement.
-			bagData.fullnessPercent = (float)bagData.GetFullnessPercentage(grid.gridX, grid.gridY);
+			bagData.fullnessPercent = bagData.GetFullnessPercentage(grid.gridX, grid.gridY);
 			if (bagData.fullnessPercent == 100.0f)
 				AchievementManager.instance.achGameFullBags.Increment(1);
 
@@ -322,7 +322,7 @@ public class Bag : MonoBehaviour
 	{
 		if (Managers.Game.currentShift.ReachedShiftEnd() && !Managers.Game.currentShift.IsShiftFailed())
 		{
-			Managers.Audio.PlaySound((AudioClip)ResourceManager.gameplayBundle.RetrieveAsset(("sfx_level_complete")));
+			Managers.Audio.PlaySound((AudioClip)ResourceManager.gameplayBundle.RetrieveAsset("sfx_level_complete"));
 		}
 
 		// Groceries are reparented to the bag and frozen, with rigidbodies removed, so they ride
@@ -352,7 +352,7 @@ public class Bag : MonoBehaviour
 
 		// The exit sound only plays for bags more than 89 percent full.
 		if (bagData.GetFullnessPercentage(grid.gridX, grid.gridY) > 89.0f)
-			Managers.Audio.PlaySound((AudioClip)ResourceManager.gameplayBundle.RetrieveAsset(("sfx_bag_exit")));
+			Managers.Audio.PlaySound((AudioClip)ResourceManager.gameplayBundle.RetrieveAsset("sfx_bag_exit"));
 
 		if (Managers.Game.currentShift.ShouldSpawnNewBag())
 		{
