@@ -110,11 +110,7 @@ public class FacebookControl
 	
 	public static bool IsLoggedIn()
 	{
-		bool ret = false;
-		
-		ret = FacebookAndroid.isSessionValid();
-
-		return ret;
+		return FacebookAndroid.isSessionValid();
 	}
 	
 	public static void ReauthorizeWithReadPermissions()
@@ -237,13 +233,13 @@ public class FacebookControl
 	{
 		FacebookShared = onPostToFriends;
 		
-		Dictionary<string, string> params1 = new Dictionary<string, string>()
+		Dictionary<string, string> requestParams = new Dictionary<string, string>()
 		{
 			{ "title", LanguageManager.String_TryGetValue("Leaderboard.Invite") },
 			{ "message", LanguageManager.String_TryGetValue("Facebook.Post.Promo.3") }
 		};
 		
-		FacebookAndroid.showDialog("apprequests", params1);
+		FacebookAndroid.showDialog("apprequests", requestParams);
 	}
 	
 	private static void RequestFriends()
@@ -313,14 +309,14 @@ public class FacebookControl
 				
 				if (maxRecords > 0)
 				{
-					Dictionary<string, object> dict1 = new Dictionary<string, object>();
-					dict1.Add("fields", "id,name,picture.width(100).height(100)");
-					Facebook.instance.graphRequest("me/invitable_friends", HTTPVerb.GET, dict1, new Action<string, object>(
-					delegate(string error2, object result2)
+					Dictionary<string, object> invitableParams = new Dictionary<string, object>();
+					invitableParams.Add("fields", "id,name,picture.width(100).height(100)");
+					Facebook.instance.graphRequest("me/invitable_friends", HTTPVerb.GET, invitableParams, new Action<string, object>(
+					delegate(string invitableError, object invitableResult)
 					{
-						if (!DidErrorOccur(error2, result2))
+						if (!DidErrorOccur(invitableError, invitableResult))
 						{
-						    Dictionary<string, object> dictVal = (Dictionary<string, object>)result2;
+						    Dictionary<string, object> dictVal = (Dictionary<string, object>)invitableResult;
                             
 							if (dictVal.ContainsKey("data") && dictVal["data"] is List<object>)
 							{
@@ -339,7 +335,7 @@ public class FacebookControl
 						}
 						else
 						{
-							Debug.Log("Got error for invitable friends: "+error2);
+							Debug.Log("Got error for invitable friends: "+invitableError);
 						}
 						
 						// The arrays are stored even if the invitable request failed, so the
@@ -608,9 +604,7 @@ public class FacebookControl
 
 	private static bool HasPermission(string permission)
 	{
-		List<object> permissions = null;
-			
-		permissions = FacebookAndroid.getSessionPermissions();
+		List<object> permissions = FacebookAndroid.getSessionPermissions();
 		for (int i = 0; i < permissions.Count; i++)
 		{
 			string perm = (string)permissions[i];
